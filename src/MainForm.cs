@@ -88,6 +88,7 @@ namespace ZenlaNex
                 Stream ReceiveStream = response.GetResponseStream();
                 StreamReader readStream = new StreamReader(ReceiveStream);
                 String version_string = readStream.ReadToEnd();
+                response.Close();
 
                 // Types are appended after the five fixed entries, so the first server type gets
                 // index 5.
@@ -152,6 +153,7 @@ namespace ZenlaNex
                 Stream ReceiveStream = response.GetResponseStream();
                 StreamReader readStream = new StreamReader(ReceiveStream);
                 String version_string = readStream.ReadToEnd();
+                response.Close();
 
                 // One pack per line. The database version line is dropped later because it has
                 // fewer than five fields.
