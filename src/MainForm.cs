@@ -263,6 +263,7 @@ namespace ZenlaNex
                     if (key != null)
                     {
                         version_number = (string)key.GetValue("Version");
+                        key.Close();
                         //Clean up registry entries with the version number missing
                         if (version_number == null)
                         {
