@@ -115,6 +115,7 @@ namespace ZenlaNex.Tests
                 "UK Coaching Stock|2.9.9|3.1.0|Salmon",
                 "UK DMUs, EMUs, Railcars and Trams #1|1.2.0|1.2.0|LightGreen",
                 "UK Locomotives #2|1.9.0|1.10.0|Salmon",
+                "UK Wagons|Not Installed|1.0.0|ffffff80",
                 "Highland Branch Lines|2.0.2|2.0.3|Salmon",
                 "Regional Railways|2.0.0|1.4.1|LightGreen" }, Rows());
         }
@@ -128,6 +129,7 @@ namespace ZenlaNex.Tests
             CollectionAssert.AreEqual(new[] {
                 "UK Coaching Stock|Not Installed|3.1.0|ffffff80",
                 "UK Locomotives #2|Not Installed|1.10.0|ffffff80",
+                "UK Wagons|Not Installed|1.0.0|ffffff80",
                 "Highland Branch Lines|Not Installed|2.0.3|ffffff80",
                 "Regional Railways|Not Installed|1.4.1|ffffff80" }, Rows());
         }
@@ -138,10 +140,11 @@ namespace ZenlaNex.Tests
             Install(Locomotives, "1.9.0");
             Install(Regional, "1.4.1");
             Open(null);
+            // The UK Wagons line has five fields and no pack type: the type filters leave it out.
             var expected = new Dictionary<string, string[]> {
-                { "All Packs", new[] { "UK Coaching Stock", "UK Locomotives #2", "Highland Branch Lines", "Regional Railways" } },
+                { "All Packs", new[] { "UK Coaching Stock", "UK Locomotives #2", "UK Wagons", "Highland Branch Lines", "Regional Railways" } },
                 { "Installed Packs", new[] { "UK Locomotives #2", "Regional Railways" } },
-                { "Missing Packs", new[] { "UK Coaching Stock", "Highland Branch Lines" } },
+                { "Missing Packs", new[] { "UK Coaching Stock", "UK Wagons", "Highland Branch Lines" } },
                 { "Out of Date Packs", new[] { "UK Locomotives #2" } },
                 { "Up to date packs", new[] { "Regional Railways" } },
                 { "Trains", new[] { "UK Coaching Stock", "UK Locomotives #2" } },
