@@ -325,7 +325,7 @@ namespace ZenlaNex
                         if (packFilter.SelectedIndex == 4 && row_color != System.Drawing.Color.LightGreen) { continue; }
                         // Indices 5 and above are server pack types, and the combo text must equal
                         // field 5 exactly; a line without field 5 has no type and is hidden.
-                        if (packFilter.SelectedIndex >= 5 && (pack_data_array.Length < 6 || (string)packFilter.Text != pack_data_array[5])) { continue; }
+                        if (packFilter.SelectedIndex >= 5 && (pack_data_array.Length < 6 || packFilter.Text != pack_data_array[5])) { continue; }
 
 
                         //ok - now create the row in the table
