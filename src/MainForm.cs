@@ -248,7 +248,6 @@ namespace ZenlaNex
                 // target, 4 tooltip description, 5 pack type. Field 5 is read only when a
                 // pack-type filter is chosen.
                 string[] pack_data_array = pack_data.Split('|');
-                bool show_row = false;
 
                 //Skip the db version number at the top that should have no further data attached to it
                 if (pack_data_array.Length >= 5)
