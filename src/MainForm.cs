@@ -87,12 +87,12 @@ namespace ZenlaNex
                 // Get the response stream  
                 Stream ReceiveStream = response.GetResponseStream();
                 StreamReader readStream = new StreamReader(ReceiveStream);
-                String version_string = readStream.ReadToEnd();
+                String pack_types_string = readStream.ReadToEnd();
                 response.Close();
 
                 // Types are appended after the five fixed entries, so the first server type gets
                 // index 5.
-                string[] pack_types = version_string.Split('|');
+                string[] pack_types = pack_types_string.Split('|');
                 packFilter.Items.AddRange(pack_types);
             }
             catch (WebException)
@@ -331,10 +331,10 @@ namespace ZenlaNex
                         LinkLabel Label_pack_name1 = new LinkLabel();
                         Label_pack_name1.LinkBehavior = LinkBehavior.HoverUnderline;
                         Label_pack_name1.ActiveLinkColor = Color.Red;
-                        ToolTip LabelName = new ToolTip();
+                        ToolTip pack_name_tooltip = new ToolTip();
                         // The same three prefixes are stripped here, for the label text and in the
                         // plain-label branch; keep the three copies matching.
-                        LabelName.SetToolTip(Label_pack_name1, "Download " + pack_data_array[0].Replace("VALLEDOR Freeware Pack - ", "").Replace("VALLEDOR Freeware Route Pack - ", "").Replace("VALLEDOR Livery Pack - ", "") + ": " + pack_data_array[4]);
+                        pack_name_tooltip.SetToolTip(Label_pack_name1, "Download " + pack_data_array[0].Replace("VALLEDOR Freeware Pack - ", "").Replace("VALLEDOR Freeware Route Pack - ", "").Replace("VALLEDOR Livery Pack - ", "") + ": " + pack_data_array[4]);
                         Label_pack_name1.Text = pack_data_array[0].Replace("VALLEDOR Freeware Pack - ", "").Replace("VALLEDOR Freeware Route Pack - ", "").Replace("VALLEDOR Livery Pack - ", "");
                         Label_pack_name1.BackColor = Color.Transparent;
                         Label_pack_name1.Width = pack_name_column_width;
