@@ -227,19 +227,19 @@ namespace ZenlaNex
             Label_version1.Font = new Font(Label_version1.Font, FontStyle.Bold);
             Label_version1.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
 
-            Label Lable_version2 = new Label();
-            Lable_version2.Text = "Latest Version";
-            Lable_version2.BackColor = Color.Transparent;
-            Lable_version2.Width = 70;
-            Lable_version2.Height = 26;
-            Lable_version2.Margin = new System.Windows.Forms.Padding(0);
-            Lable_version2.Font = new Font(Lable_version2.Font, FontStyle.Bold);
-            Lable_version2.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
+            Label Label_version2 = new Label();
+            Label_version2.Text = "Latest Version";
+            Label_version2.BackColor = Color.Transparent;
+            Label_version2.Width = 70;
+            Label_version2.Height = 26;
+            Label_version2.Margin = new System.Windows.Forms.Padding(0);
+            Label_version2.Font = new Font(Label_version2.Font, FontStyle.Bold);
+            Label_version2.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
 
             // The filter drop-down takes the header cell above the pack-name column.
             TableLayoutPanel1.Controls.Add(this.packFilter, 0, 0);
             TableLayoutPanel1.Controls.Add(Label_version1, 1, 0);
-            TableLayoutPanel1.Controls.Add(Lable_version2, 2, 0);
+            TableLayoutPanel1.Controls.Add(Label_version2, 2, 0);
 
             //Create the body of the table
             foreach (string pack_data in version_list)
