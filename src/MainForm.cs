@@ -435,7 +435,7 @@ namespace ZenlaNex
                     }
                 }
 
-                // The callers shown here ignore this value.
+                // Every caller ignores this value.
                 return version_number;
             }
         }
